@@ -143,7 +143,7 @@ namespace VSHostingProcess_Demo
       }  // ResourcePattern
 
       /// <summary>
-      /// The output from the header's text through the footer's.
+      /// The output from the header's text up to the footer's, which must follow it.
       /// </summary>
       private static string Section (string pstrHeader, string pstrFooter)
       {
