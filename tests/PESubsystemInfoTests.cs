@@ -1,7 +1,7 @@
 /*
- * Checks PESubsystemInfo: the subsystem read from the built program and from headers made here,
- * each failure reported by its own message with the failed-lookup ID, the descriptions by member
- * and by number, and the one shared instance.
+ * Checks PESubsystemInfo: the subsystem read from a header made here (the program's own .exe is
+ * read in ProgramTests), each failure reported by its own message with the failed-lookup ID, the
+ * descriptions by member and by number, and the one shared instance.
  */
 #region Using directives.
 
@@ -32,13 +32,6 @@ namespace VSHostingProcess_Demo
       #endregion  // Private fields.
 
       #region Public methods.
-
-      [Fact]
-      public void LookupReadsTheBuiltProgramAsConsoleSubsystem ()
-      {
-         Assert.Equal ((short)PESubsystemInfo.PESubsystemID.IMAGE_SUBSYSTEM_WINDOWS_CUI
-                    ,  PESubsystemInfo.GetPESubsystemID (typeof (Program).Assembly.Location));
-      }  // LookupReadsTheBuiltProgramAsConsoleSubsystem
 
       [Theory]
       [InlineData (null,       "MSG_GETSUBSYST_NULL_FILENAME_POINTER")]
