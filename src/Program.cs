@@ -7,7 +7,6 @@
 #region Using directives.
 
 using System;
-using SysProc = System.Diagnostics.Process;
 
 #endregion
 
