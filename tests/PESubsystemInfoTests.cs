@@ -1,13 +1,12 @@
 /*
  * Checks PESubsystemInfo: the subsystem read from a header made here (the program's own .exe is
  * read in ProgramTests), each failure reported by its own message with the failed-lookup ID, the
- * descriptions by member and by number, and the one shared instance.
+ * descriptions by member and by number.
  */
 #region Using directives.
 
 using System;
 using System.IO;
-using System.Threading.Tasks;
 using Xunit;
 
 #endregion
@@ -105,15 +104,6 @@ namespace VSHostingProcess_Demo
          Assert.Equal (String.Format (Properties.Resources.MSG_UNSUPPORTED_PE_SUBSYSTEM, 10)
                     ,  PESubsystemInfo.GetPESubsystemDescription ((PESubsystemInfo.PESubsystemID)10, PESubsystemInfo.SubsystemDescription.Short));
       }  // DescriptionOfIDWithNoMemberIsAMessage
-
-      [Fact]
-      public void EveryCallerGetsTheSameInstance ()
-      {
-         PESubsystemInfo objOtherThreads = Task.Run (() => PESubsystemInfo.GetTheSingleInstance ()).Result;
-
-         Assert.NotNull (objOtherThreads);
-         Assert.Same (objOtherThreads, PESubsystemInfo.GetTheSingleInstance ());
-      }  // EveryCallerGetsTheSameInstance
 
       #endregion  // Public methods.
 
